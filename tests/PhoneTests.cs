@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Android.Views;
 using Android.Widget;
 using App1;
 using Xunit;
@@ -8,12 +9,20 @@ using Xunit;
 // One class: the tests share one phone.
 public class PhoneTests
 {
+    static readonly string api = StartApi();
+
+    static string StartApi()
+    {
+        var app = Api.Build(["--urls=http://127.0.0.1:0", "--Logging:LogLevel:Default=None"]);
+        app.StartAsync().Wait();
+        return app.Urls.First() + "/api/";
+    }
+
     static string Run(string preference, params string[] commands)
     {
         var output = new StringWriter();
         Console.SetOut(output);
-        Phone.Start(File.ReadAllLines("prefs.txt").Append(preference));
-        output.GetStringBuilder().Clear();
+        Phone.Start(File.ReadAllLines("prefs.txt").Append("api=" + api).Append(preference));
         foreach (var command in commands) Phone.Do(command);
         return output.ToString();
     }
@@ -30,6 +39,38 @@ public class PhoneTests
     public void UpOnTheProfileScreenShowsTheMainScreen()
     {
         Run("", "tap btnProfile", "up");
+        Assert.IsType<MainActivity>(Phone.Top);
+    }
+
+    [Fact]
+    public void MainScreenListsTheServersMembers()
+    {
+        Run("");
+        var list = Phone.Top.FindViewById<ExpandableListView>(Resource.Id.lvmembers);
+        var row = list.GetChildAt(1);
+        Assert.Equal(3, list.ChildCount);
+        Assert.Equal("Ana Cruz", row.FindViewById<TextView>(Resource.Id.tvmembername).Text);
+        Assert.Equal("09181110002", row.FindViewById<TextView>(Resource.Id.tvheadercontact).Text);
+        Assert.Equal(ViewStates.Gone, row.FindViewById<View>(Resource.Id.tvmemberid).Visibility);
+        Assert.NotNull(row.FindViewById<ImageView>(Resource.Id.imgv).ImageBitmap);
+    }
+
+    [Theory]
+    [InlineData("btncallrm 0", 1, 1, "[dialer] 09181110001")]
+    [InlineData("btnsmsrm 1", 2, 0, "[sms] 09181110002: Type your incidence report here...")]
+    public void CallAndTextActOnTheirRowsMemberAndLogIt(string button, int member, int isCall, string shown)
+    {
+        var output = Run("", "expand 0", "expand 1", "tap " + button);
+        Assert.Contains(shown + "\n", output);
+        Assert.Contains("[toast] Notify posted...", output);
+        var log = Api.Data["logs"].AsArray().Last();
+        Assert.Equal($"1 {member} {isCall} 14.5995,120.9842", $"{log["caller_id"]} {log["response_member_id"]} {log["is_call"]} {log["geolocation"]}");
+    }
+
+    [Fact]
+    public void MainScreenShowsTheErrorWhenTheServerIsDown()
+    {
+        Assert.StartsWith("[toast] ", Run("api=http://127.0.0.1:1/api/"));
         Assert.IsType<MainActivity>(Phone.Top);
     }
 }

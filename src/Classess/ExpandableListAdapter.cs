@@ -35,8 +35,6 @@ namespace App1.Classess
             get { return true; }
         }
 
-        public string contactNo;
-        public string MemberID;
         HttpClient client = new HttpClient();
 
         public ExpandableListAdapter(Activity context, List<vw_response_control_members> list)
@@ -74,9 +72,7 @@ namespace App1.Classess
             }
 
             var holder = (ViewMemberHolder)view.Tag;
-            // DecodeFile reads a local file path; if the file can't be decoded it yields null and
-            // the image is cleared.
-            holder.Photo.SetImageBitmap(BitmapFactory.DecodeFile(members[groupPosition].ImageUrl));
+            holder.Photo.SetImageBitmap(GetImageBitmapFromUrl(members[groupPosition].ImageUrl));
             holder.MemberID.Text = members[groupPosition].response_group_id.ToString();
             holder.MemberName.Text = members[groupPosition].response_member_name;
             holder.ContactNo.Text = members[groupPosition].response_member_contact_no;
@@ -92,15 +88,11 @@ namespace App1.Classess
                 view = _context.LayoutInflater.Inflate(Resource.Layout.member_list_details, null);
             }
 
-
-            // The click handlers read these two fields, so a tap acts on whichever member's child
-            // view was bound most recently.
-            contactNo = members[groupPosition].response_member_contact_no;
-            MemberID = members[groupPosition].response_member_id.ToString();
-          
-
             var img_call = view.FindViewById<ImageView>(Resource.Id.btncallrm);
             var img_sms = view.FindViewById<ImageView>(Resource.Id.btnsmsrm);
+
+            // Each button holds its row's group position, so a tap acts on the member of its own row.
+            img_call.Tag = img_sms.Tag = groupPosition;
 
             // Removing the handlers before adding them keeps a recycled child view at one
             // subscription each; without this, one tap would log and dial once per reuse.
@@ -113,6 +105,7 @@ namespace App1.Classess
 
         void Img1_Click(object sender, EventArgs e)
         {
+            var member = members[(int)((View)sender).Tag];
             Context mContext = global::Android.App.Application.Context;
             AppPreference ap = new AppPreference(mContext);
             // The stored value must be numeric text; anything else makes Convert.ToInt32 throw
@@ -122,21 +115,22 @@ namespace App1.Classess
 
             // The last argument marks the contact type: 1 for a call, 0 for a text. LogCaller is
             // not awaited, so the dialer opens without waiting for the post to finish.
-            LogCaller(caller_id,contactNo,Convert.ToInt32(MemberID), Geolocation,1);
+            LogCaller(caller_id, member.response_member_contact_no, member.response_member_id, Geolocation,1);
 
-            this.PlacePhoneCall(contactNo);
+            this.PlacePhoneCall(member.response_member_contact_no);
         }
 
         async void Img2_Click(object sender, EventArgs e)
         {
+            var member = members[(int)((View)sender).Tag];
             Context mContext = global::Android.App.Application.Context;
             AppPreference ap = new AppPreference(mContext);
             int caller_id = Convert.ToInt32(ap.getAccessKey("caller_id"));
             string Geolocation = Convert.ToString(ap.getAccessKey("latlng"));
 
-            LogCaller(caller_id, contactNo, Convert.ToInt32(MemberID), Geolocation,0);
+            LogCaller(caller_id, member.response_member_contact_no, member.response_member_id, Geolocation,0);
 
-            var contacts = new string[] { contactNo };
+            var contacts = new string[] { member.response_member_contact_no };
 
             await SendSms("Type your incidence report here...", contacts);
         }

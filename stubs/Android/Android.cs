@@ -154,9 +154,6 @@ namespace Android.Graphics
 
     public static class BitmapFactory
     {
-        public static Bitmap DecodeFile(string pathName) =>
-            System.IO.File.Exists(pathName) ? DecodeByteArray(System.IO.File.ReadAllBytes(pathName), 0, 8) : null;
-
         // Only PNG decodes; other data gives null.
         public static Bitmap DecodeByteArray(byte[] data, int offset, int length) =>
             length > 4 && data.AsSpan(offset + 1, 3).SequenceEqual("PNG"u8) ? new Bitmap() : null;

@@ -1,0 +1,41 @@
+// Replacement for App1's web API on ASP.NET Core's own server, 127.0.0.1:5080 unless --urls says otherwise.
+// Its data is kept in memory, loaded from data.json; it prints every change it makes.
+using System.Text.Json.Nodes;
+
+Api.Build(args).Run();
+
+public static class Api
+{
+    public static JsonNode Data;
+
+    public static WebApplication Build(string[] args)
+    {
+        var builder = WebApplication.CreateBuilder(args);
+        builder.WebHost.UseUrls(builder.Configuration["urls"] ?? "http://127.0.0.1:5080");
+        builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
+        var app = builder.Build();
+        var folder = AppContext.BaseDirectory;
+        Data = JsonNode.Parse(File.ReadAllText(folder + "data.json"));
+        var logs = Data["logs"].AsArray();
+
+        // Each member's photo is served here, so its URL names this server's own address.
+        app.MapGet("/api/GetResponseControlMembers", (HttpRequest request) => Data["members"].AsArray().Select(member =>
+        {
+            var copy = member.DeepClone();
+            copy["ImageUrl"] = $"{request.Scheme}://{request.Host}/photos/{member["ImageUrl"]}";
+            return copy;
+        }));
+        app.MapGet("/photos/{name}", (string name) => Results.File(folder + Path.GetFileName(name), "image/png"));
+
+        app.MapPost("/api/PostEmergencyCallLogs", (JsonArray posted) =>
+        {
+            foreach (var log in posted.Select(log => log.DeepClone()))
+            {
+                log["emergency_log_id"] = logs.Count + 1;
+                logs.Add(log);
+                Console.WriteLine("stored call log " + log.ToJsonString());
+            }
+        });
+        return app;
+    }
+}
