@@ -73,4 +73,18 @@ public class PhoneTests
         Assert.StartsWith("[toast] ", Run("api=http://127.0.0.1:1/api/"));
         Assert.IsType<MainActivity>(Phone.Top);
     }
+
+    [Fact]
+    public void SavingTheProfileUpdatesTheUser()
+    {
+        var output = Run("", "tap btnProfile", "type txtAddress 12 New Street", "tap btnSaveprofile");
+        Assert.Contains("[toast] User account, successfully modified!", output);
+        Assert.Equal("12 New Street", (string)Api.Data["users"][0]["permanentaddress"]);
+    }
+
+    [Fact]
+    public void SavingAsAnUnknownCallerFails()
+    {
+        Assert.Contains("[toast] Error, loss connection!", Run("caller_id=99", "tap btnProfile", "tap btnSaveprofile"));
+    }
 }

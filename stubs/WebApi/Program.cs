@@ -36,6 +36,16 @@ public static class Api
                 Console.WriteLine("stored call log " + log.ToJsonString());
             }
         });
+
+        app.MapGet("/api/SaveProfile", (HttpRequest request) =>
+        {
+            var user = Data["users"].AsArray().FirstOrDefault(u => u["users_id"].ToString() == request.Query["users_id"]);
+            if (user == null) return "No such user";
+            foreach (var field in request.Query.Where(q => q.Key != "users_id" && user.AsObject().ContainsKey(q.Key)))
+                user[field.Key] = field.Value.ToString();
+            Console.WriteLine("updated user " + user.ToJsonString());
+            return "OK";
+        });
         return app;
     }
 }
