@@ -60,7 +60,7 @@ namespace App1
 
         }
 
-        private void Saveprofile_Click(object sender, EventArgs e)
+        private async void Saveprofile_Click(object sender, EventArgs e)
         {
             try
             {
@@ -76,15 +76,16 @@ namespace App1
                     int userid = Convert.ToInt32(settings.getAccessKey("caller_id"));
 
                     string api = settings.getAccessKey("api");
-                    var url = api + "SaveProfile/?users_id=" + userid + "&lastname=" + Uri.EscapeDataString(lastname.Text ?? "") + "&firstname=" + Uri.EscapeDataString(firstname.Text ?? "") + "&permanentaddress=" + Uri.EscapeDataString(permanentAddress.Text ?? "") + "&email=" + Uri.EscapeDataString(email.Text ?? "") + "&pwd=" + Uri.EscapeDataString(password.Text ?? "") + "&contactno=" + Uri.EscapeDataString(contactno.Text ?? "");
-                    HttpClient _client = new HttpClient();
+                    var body = "users_id=" + userid + "&lastname=" + Uri.EscapeDataString(lastname.Text ?? "") + "&firstname=" + Uri.EscapeDataString(firstname.Text ?? "") + "&permanentaddress=" + Uri.EscapeDataString(permanentAddress.Text ?? "") + "&email=" + Uri.EscapeDataString(email.Text ?? "") + "&pwd=" + Uri.EscapeDataString(password.Text ?? "") + "&contactno=" + Uri.EscapeDataString(contactno.Text ?? "");
+                    var url = api + "SaveProfile/";
+                    using HttpClient _client = new HttpClient();
                     _client.BaseAddress = new System.Uri(url);
                     _client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                    HttpResponseMessage message = _client.GetAsync(url).Result;
+                    HttpResponseMessage message = await _client.PostAsync(url, new StringContent(body, null, "application/x-www-form-urlencoded"));
                     if (message.IsSuccessStatusCode)
                     {
 
-                        var result = message.Content.ReadAsStringAsync().Result;
+                        var result = await message.Content.ReadAsStringAsync();
                         var aa = result.Replace(@"''", "");
                         var aaa = aa.Split(new char[] { ';' });
 

@@ -1,27 +1,28 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Android.Views;
 using Android.Widget;
 using App1;
 using Xunit;
 
-// One class: the tests share one phone.
 public class PhoneTests
 {
     static readonly string api = StartApi();
+    static StringWriter output;
 
     static string StartApi()
     {
-        var app = Api.Build(["--urls=http://127.0.0.1:0", "--Logging:LogLevel:Default=None"]);
+        var app = Api.Build(["--urls=http://127.0.0.1:0"]);
         app.StartAsync().Wait();
         return app.Urls.First() + "/api/";
     }
 
     static string Run(string preference, params string[] commands)
     {
-        var output = new StringWriter();
-        Console.SetOut(output);
+        Console.SetOut(output = new StringWriter());
         Phone.Start(File.ReadAllLines("prefs.txt").Append("api=" + api).Append(preference));
         foreach (var command in commands) Phone.Do(command);
         return output.ToString();
@@ -80,6 +81,18 @@ public class PhoneTests
         var output = Run("", "tap btnProfile", "type txtAddress 12 New Street", "tap btnSaveprofile");
         Assert.Contains("[toast] User account, successfully modified!", output);
         Assert.Equal("12 New Street", (string)Api.Data["users"][0]["permanentaddress"]);
+    }
+
+    [Fact]
+    public void SavingLeavesTheScreenFreeWhileTheServerIsSlow()
+    {
+        var server = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        server.Start();
+        Run("", "tap btnProfile");
+        Android.Preferences.PreferenceManager.Stored["api"] = $"http://{server.LocalEndpoint}/api/";
+        Assert.True(Task.Run(Phone.Top.FindViewById<Button>(Resource.Id.btnSaveprofile).PerformClick).Wait(1000));
+        server.Stop();
+        Assert.True(SpinWait.SpinUntil(() => output.ToString() != "", 5000));
     }
 
     [Fact]

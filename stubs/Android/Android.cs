@@ -94,7 +94,7 @@ namespace Android.App
 
 namespace Android.Views
 {
-    public enum ViewStates { Visible, Invisible, Gone }
+    public enum ViewStates { Visible, Gone }
 
     public interface IMenuItem { int ItemId { get; } }
 
@@ -128,7 +128,6 @@ namespace Android.Views
 
         public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, false);
 
-        // The app never attaches to the root.
         public View Inflate(int resource, ViewGroup root, bool attachToRoot) => Build(XElement.Load(AppContext.BaseDirectory
             + "Resources/layout/" + AppResource("Layout").GetFields().First(f => (int)f.GetValue(null) == resource).Name + ".xml"));
 
@@ -154,7 +153,6 @@ namespace Android.Graphics
 
     public static class BitmapFactory
     {
-        // Only PNG decodes; other data gives null.
         public static Bitmap DecodeByteArray(byte[] data, int offset, int length) =>
             length > 4 && data.AsSpan(offset + 1, 3).SequenceEqual("PNG"u8) ? new Bitmap() : null;
     }

@@ -1,5 +1,5 @@
 // Console launcher playing the phone for App1: loads the stored preferences (key=value lines), starts the app
-// and prints the top activity's screen after each command: type ID TEXT, tap ID [N], expand GROUP, up, quit.
+// and prints the top activity's screen after each command.
 using System;
 using System.Collections.Generic;
 using System.IO;

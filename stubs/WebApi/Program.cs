@@ -1,5 +1,5 @@
 // Replacement for App1's web API on ASP.NET Core's own server, 127.0.0.1:5080 unless --urls says otherwise.
-// Its data is kept in memory, loaded from data.json; it prints every change it makes.
+// Its data, from data.json, is kept in memory; it prints every change it makes.
 using System.Text.Json.Nodes;
 
 Api.Build(args).Run();
@@ -12,13 +12,12 @@ public static class Api
     {
         var builder = WebApplication.CreateBuilder(args);
         builder.WebHost.UseUrls(builder.Configuration["urls"] ?? "http://127.0.0.1:5080");
-        builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
+        builder.Logging.ClearProviders();
         var app = builder.Build();
         var folder = AppContext.BaseDirectory;
         Data = JsonNode.Parse(File.ReadAllText(folder + "data.json"));
         var logs = Data["logs"].AsArray();
 
-        // Each member's photo is served here, so its URL names this server's own address.
         app.MapGet("/api/GetResponseControlMembers", (HttpRequest request) => Data["members"].AsArray().Select(member =>
         {
             var copy = member.DeepClone();
@@ -37,11 +36,11 @@ public static class Api
             }
         });
 
-        app.MapGet("/api/SaveProfile", (HttpRequest request) =>
+        app.MapPost("/api/SaveProfile", (HttpRequest request) =>
         {
-            var user = Data["users"].AsArray().FirstOrDefault(u => u["users_id"].ToString() == request.Query["users_id"]);
+            var user = Data["users"].AsArray().FirstOrDefault(u => u["users_id"].ToString() == request.Form["users_id"]);
             if (user == null) return "No such user";
-            foreach (var field in request.Query.Where(q => q.Key != "users_id" && user.AsObject().ContainsKey(q.Key)))
+            foreach (var field in request.Form.Where(q => q.Key != "users_id" && user.AsObject().ContainsKey(q.Key)))
                 user[field.Key] = field.Value.ToString();
             Console.WriteLine("updated user " + user.ToJsonString());
             return "OK";
