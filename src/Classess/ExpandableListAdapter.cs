@@ -96,14 +96,14 @@ namespace App1.Classess
 
             // Removing the handlers before adding them keeps a recycled child view at one
             // subscription each; without this, one tap would log and dial once per reuse.
-            img_call.Click -= Img1_Click;
-            img_sms.Click -= Img2_Click;
-            img_call.Click += Img1_Click;
-            img_sms.Click += Img2_Click;
+            img_call.Click -= ImgCall_Click;
+            img_sms.Click -= ImgSms_Click;
+            img_call.Click += ImgCall_Click;
+            img_sms.Click += ImgSms_Click;
             return view;
         }
 
-        void Img1_Click(object sender, EventArgs e)
+        void ImgCall_Click(object sender, EventArgs e)
         {
             var member = members[(int)((View)sender).Tag];
             Context mContext = global::Android.App.Application.Context;
@@ -111,24 +111,24 @@ namespace App1.Classess
             // The stored value must be numeric text; anything else makes Convert.ToInt32 throw
             // before anything is logged or dialled.
             int caller_id = Convert.ToInt32(ap.getAccessKey("caller_id"));
-            string Geolocation = Convert.ToString(ap.getAccessKey("latlng"));
+            string geolocation = ap.getAccessKey("latlng");
 
             // The last argument marks the contact type: 1 for a call, 0 for a text. LogCaller is
             // not awaited, so the dialer opens without waiting for the post to finish.
-            LogCaller(caller_id, member.response_member_contact_no, member.response_member_id, Geolocation,1);
+            LogCaller(caller_id, member.response_member_contact_no, member.response_member_id, geolocation,1);
 
             this.PlacePhoneCall(member.response_member_contact_no);
         }
 
-        async void Img2_Click(object sender, EventArgs e)
+        async void ImgSms_Click(object sender, EventArgs e)
         {
             var member = members[(int)((View)sender).Tag];
             Context mContext = global::Android.App.Application.Context;
             AppPreference ap = new AppPreference(mContext);
             int caller_id = Convert.ToInt32(ap.getAccessKey("caller_id"));
-            string Geolocation = Convert.ToString(ap.getAccessKey("latlng"));
+            string geolocation = ap.getAccessKey("latlng");
 
-            LogCaller(caller_id, member.response_member_contact_no, member.response_member_id, Geolocation,0);
+            LogCaller(caller_id, member.response_member_contact_no, member.response_member_id, geolocation,0);
 
             var contacts = new string[] { member.response_member_contact_no };
 
@@ -175,16 +175,16 @@ namespace App1.Classess
         {
             try
             {
-                List<t_emergency_call_logs> objs = new List<t_emergency_call_logs>();
-                t_emergency_call_logs tbl = new t_emergency_call_logs();
-                tbl.emergency_log_id = 1;
-                tbl.caller_id = caller_id;
-                tbl.caller_number = caller_number;
-                tbl.log_datetime = DateTime.Now;
-                tbl.response_member_id = response_member_id;
-                tbl.geolocation = geolocation;
-                tbl.is_call = is_call;
-                objs.Add(tbl);
+                List<t_emergency_call_logs> logs = new List<t_emergency_call_logs>();
+                t_emergency_call_logs log = new t_emergency_call_logs();
+                log.emergency_log_id = 1;
+                log.caller_id = caller_id;
+                log.caller_number = caller_number;
+                log.log_datetime = DateTime.Now;
+                log.response_member_id = response_member_id;
+                log.geolocation = geolocation;
+                log.is_call = is_call;
+                logs.Add(log);
 
                 Context mContext = global::Android.App.Application.Context;
                 AppPreference ap = new AppPreference(mContext);
@@ -192,8 +192,8 @@ namespace App1.Classess
 
                 Uri uri = new Uri(webapi_url + "PostEmergencyCallLogs/");
                 // The body is a JSON array holding one record.
-                var personJson = JsonConvert.SerializeObject(objs);
-                var content = new StringContent(personJson, Encoding.UTF8, "application/json");
+                var json = JsonConvert.SerializeObject(logs);
+                var content = new StringContent(json, Encoding.UTF8, "application/json");
                 var result = await client.PostAsync(uri, content);
                 // A non-success status shows nothing; only thrown exceptions reach the catch
                 // below.
@@ -207,7 +207,7 @@ namespace App1.Classess
             {
                 // Network, URI and serialization errors all end here and are shown to the user as
                 // a toast.
-                Toast.MakeText(Application.Context, ex.Message.ToString(), ToastLength.Long).Show();
+                Toast.MakeText(Application.Context, ex.Message, ToastLength.Long).Show();
             }
         }
 
