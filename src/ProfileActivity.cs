@@ -78,20 +78,20 @@ namespace App1
                     string api = settings.getAccessKey("api");
                     var body = "users_id=" + userid + "&lastname=" + Uri.EscapeDataString(lastname.Text ?? "") + "&firstname=" + Uri.EscapeDataString(firstname.Text ?? "") + "&permanentaddress=" + Uri.EscapeDataString(permanentAddress.Text ?? "") + "&email=" + Uri.EscapeDataString(email.Text ?? "") + "&pwd=" + Uri.EscapeDataString(password.Text ?? "") + "&contactno=" + Uri.EscapeDataString(contactno.Text ?? "");
                     var url = api + "SaveProfile/";
-                    using HttpClient _client = new HttpClient();
-                    _client.BaseAddress = new System.Uri(url);
-                    _client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                    HttpResponseMessage message = await _client.PostAsync(url, new StringContent(body, null, "application/x-www-form-urlencoded"));
+                    using HttpClient client = new HttpClient();
+                    client.BaseAddress = new System.Uri(url);
+                    client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                    HttpResponseMessage message = await client.PostAsync(url, new StringContent(body, null, "application/x-www-form-urlencoded"));
                     if (message.IsSuccessStatusCode)
                     {
 
                         var result = await message.Content.ReadAsStringAsync();
-                        var aa = result.Replace(@"''", "");
-                        var aaa = aa.Split(new char[] { ';' });
+                        var reply = result.Replace(@"''", "");
+                        var fields = reply.Split(new char[] { ';' });
 
 
 
-                        if (aaa[0].Contains("OK"))
+                        if (fields[0].Contains("OK"))
                         {
                             Toast.MakeText(this, "User account, successfully modified!", ToastLength.Short).Show();
 
@@ -105,9 +105,9 @@ namespace App1
                     }
                 }
             }
-            catch (Exception ert)
+            catch (Exception ex)
             {
-                Toast.MakeText(this, ert.Message.ToString(), ToastLength.Short).Show();
+                Toast.MakeText(this, ex.Message, ToastLength.Short).Show();
 
             }
 
